@@ -145,7 +145,7 @@ public partial class FrontEnd_DumpMenuInfoInDB : FT.BasePageUI
                 strConnectionString = connectionBuilder.ConnectionString;
 
                 Database dbConnection = DatabaseFactory.CreateDatabase(strConnectionString, true);
-                string[] strMenuInfoArray = TotalMenuInfo.Trim().Split('|');
+                string[] strMenuInfoArray = TotalMenuInfo.Trim().Split('~');
                 if (strMenuInfoArray.Length > 1)
                 {
                     foreach (string strMainValue in strMenuInfoArray)
