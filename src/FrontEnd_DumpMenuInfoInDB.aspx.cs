@@ -77,6 +77,7 @@ public partial class FrontEnd_DumpMenuInfoInDB : FT.BasePageUI
                                 }
                                 catch (Exception ex)
                                 {
+                                    throw;
                                 }
                                 if(base64DecodedByte != null)
                                 {
@@ -129,6 +130,10 @@ public partial class FrontEnd_DumpMenuInfoInDB : FT.BasePageUI
                 {
                     TotalMenuInfo = nvQS["TotalMenuInfo"].Trim();
                 }
+                else
+                {
+                    throw new ArgumentNullException("TotalMenuInfo");
+                }
 
                 TotalMenuInfo = TotalMenuInfo.Replace("%7C", "|");
                 TotalMenuInfo = TotalMenuInfo.Replace("%20", " ");
@@ -146,8 +151,9 @@ public partial class FrontEnd_DumpMenuInfoInDB : FT.BasePageUI
 
                 Database dbConnection = DatabaseFactory.CreateDatabase(strConnectionString, true);
                 string[] strMenuInfoArray = TotalMenuInfo.Trim().Split('~');
-                if (strMenuInfoArray.Length > 1)
+                if (TotalMenuInfo.Trim().Length > 0)
                 {
+                    bSuccess = true;
                     foreach (string strMainValue in strMenuInfoArray)
                     {
                         string[] strSubValue = strMainValue.Trim().Split('|');
@@ -170,13 +176,12 @@ public partial class FrontEnd_DumpMenuInfoInDB : FT.BasePageUI
 
                         if (intResponse == 0)
                             bSuccess = false;
-                        else
-                            bSuccess = true;
                     }
                 }
             }
             catch (Exception e)
             {
+                bSuccess = false;
                 LogWriter.WriteLog("DumpMenuInfoInDB.aspx", "Page_Load", e.ToString(), "FE");
             }
         }

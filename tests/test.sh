@@ -18,6 +18,8 @@ mariadb menudb -e "TRUNCATE UserMenuInfo"; rm -rf src/Logs
 
 send -d "$QS" --data-urlencode "TotalMenuInfo=$(records plain)"
 check "plain request stores both records with spaces and brackets" "$(stored plain)" "Menu [1],Menu [2]"
+send -d "$QS" --data-urlencode "TotalMenuInfo=$(record 3 single)"
+check "plain request with a single record stores it" "$(stored single)" "Menu [3]"
 
 send -d type=1 --data-urlencode "enct=$(printf '%s' "$QS&TotalMenuInfo=$(records base64)" | base64 -w0)"
 check "type=1 (base64) request stores its records" "$(stored base64)" "Menu [1],Menu [2]"
@@ -26,7 +28,7 @@ HEX=$(printf '%s' "$KEY" | md5sum | cut -c1-32)
 send -d type=2 --data-urlencode "enct=$(tdes "$HEX${HEX:0:16}" tdes)"
 check "type=2 (TDES) request stores its records" "$(stored tdes)" "Menu [1],Menu [2]"
 
-check "request log masks DBPWD" "$(grep -c 'DBPWD=\*\*\*\*' src/Logs/ErrorLog.log)" 3
+check "request log masks DBPWD" "$(grep -c 'DBPWD=\*\*\*\*' src/Logs/ErrorLog.log)" 4
 check "request log never shows the password" "$(grep -c menupass src/Logs/ErrorLog.log)" 0
 
 send -d "${QS/menupass/wrong}" --data-urlencode "TotalMenuInfo=$(records badpwd)"
