@@ -59,13 +59,13 @@ public partial class FrontEnd_DumpMenuInfoInDB : FT.BasePageUI
         {
             try
             {
-                string Atype  = System.Convert.ToString(Request.QueryString["type"]);
+                string Atype  = Request.QueryString["type"];
                 if(Atype == "1" || Atype == "2")
                 {
                     if (Request.QueryString["enct"] != null)
                     {
 
-                            string enct = System.Convert.ToString(Request.QueryString["enct"]);
+                            string enct = Request.QueryString["enct"];
 
                             if (Atype == "1")
                             {
@@ -75,7 +75,7 @@ public partial class FrontEnd_DumpMenuInfoInDB : FT.BasePageUI
                                 {
                                     base64DecodedByte = Convert.FromBase64String(enct); //Decoding Base64.
                                 }
-                                catch (Exception ex)
+                                catch (Exception)
                                 {
                                     throw;
                                 }
@@ -140,7 +140,6 @@ public partial class FrontEnd_DumpMenuInfoInDB : FT.BasePageUI
                 TotalMenuInfo = TotalMenuInfo.Replace("%5B", "[");
                 TotalMenuInfo = TotalMenuInfo.Replace("%5D", "]");
 
-                Dictionary<string, string> parameters = new Dictionary<string, string>();
                 string strConnectionString = string.Empty;
                 SqlConnectionStringBuilder connectionBuilder = new SqlConnectionStringBuilder();
                 connectionBuilder.DataSource = DBIP;
