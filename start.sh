@@ -3,7 +3,7 @@
 set -e
 cd "$(dirname "$0")"
 DB=menudb DBUSER=menuuser DBPASS=menupass
-dotnet build src/Program.csproj -nologo -v q
+dotnet build src/FrontEnd_DumpMenuInfoInDB.csproj -nologo -v q
 mariadb-admin ping >/dev/null 2>&1 || service mariadb start
 mariadb -e "CREATE DATABASE IF NOT EXISTS $DB; CREATE USER IF NOT EXISTS '$DBUSER'@'127.0.0.1' IDENTIFIED BY '$DBPASS'; GRANT ALL ON $DB.* TO '$DBUSER'@'127.0.0.1';"
 mariadb $DB < sql/stp_UserDumpMenuInfoInDBNew.sql
