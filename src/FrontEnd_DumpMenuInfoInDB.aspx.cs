@@ -71,14 +71,7 @@ public partial class FrontEnd_DumpMenuInfoInDB : FT.BasePageUI
                             {
                                 string sDecryptedString = string.Empty;
                                 byte[] base64DecodedByte = null;
-                                try
-                                {
-                                    base64DecodedByte = Convert.FromBase64String(enct); //Decoding Base64.
-                                }
-                                catch (Exception)
-                                {
-                                    throw;
-                                }
+                                base64DecodedByte = Convert.FromBase64String(enct); //Decoding Base64.
                                 if(base64DecodedByte != null)
                                 {
                                     sDecryptedString = System.Text.Encoding.ASCII.GetString(base64DecodedByte); //ASCII Decoding
